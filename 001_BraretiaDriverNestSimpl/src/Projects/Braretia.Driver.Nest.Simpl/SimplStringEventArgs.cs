@@ -1,0 +1,9 @@
+namespace Braretia.Driver.Nest.Simpl
+{
+    using System;
+
+    public class SimplStringEventArgs : EventArgs
+    {
+        public string Value { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Braretia.Driver.Cloud
+{
+    public class DriverServiceFactory
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Braretia.Driver.Cloud
+{
+    public interface IAuthRequestService
+    {
+        void GetToken(string code);
+
+        void RefreshToken(string refreshToken);
+
+        event Action<Token> UpdateToken;
+    }
+}
