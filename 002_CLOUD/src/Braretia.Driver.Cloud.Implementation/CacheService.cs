@@ -34,6 +34,7 @@ namespace Braretia.Driver.Cloud.Implementation
         {
             var ls = ReadAllValue();
 
+            ls.RemoveAll(v => v.Id == id && v.Name == name);
             ls.Add(new CacheValue(id, name, value));
 
             _fileService.WriteFile(_path, SerializeObject(ls));
@@ -41,12 +42,12 @@ namespace Braretia.Driver.Cloud.Implementation
 
         public T Read<T>(string id, string name)
         {
-            var cacheValue = ReadAllValue().FirstOrDefault(v => v.Id == id || v.Name == name);
+            var cacheValue = ReadAllValue().FirstOrDefault(v => v.Id == id && v.Name == name);
             if (cacheValue == null)
             {
                 return default(T);
             }
-            return (T)cacheValue.Value;
+            return DeserializeObject<T>(SerializeObject(cacheValue.Value));
         }
 
         private List<CacheValue> ReadAllValue()
