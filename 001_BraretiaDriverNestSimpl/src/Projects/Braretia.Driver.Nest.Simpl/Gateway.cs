@@ -96,12 +96,12 @@ namespace Braretia.Driver.Nest.Simpl
                 {
                     Name = eventObj.Name,
                     IsOnline = (ushort)(eventObj.IsOnline ? 1 : 0),
-                    CoolHoldTemp = (ushort)(eventObj.CoolHoldTemp * 100),
-                    HeatHoldTemp = (ushort)(eventObj.HeatHoldTemp * 100),
-                    Humidity = (ushort)(eventObj.Humidity * 100),
+                    CoolHoldTemp = (ushort)Math.Round(eventObj.CoolHoldTemp * 100),
+                    HeatHoldTemp = (ushort)Math.Round(eventObj.HeatHoldTemp * 100),
+                    Humidity = (ushort)Math.Round(eventObj.Humidity * 100),
                     HvacMode = eventObj.HvacMode,
                     IsCelsius = (ushort)(eventObj.IsCelsius ? 1 : 0),
-                    Temperature = (ushort)(eventObj.Temperature * 100),
+                    Temperature = (ushort)Math.Round(eventObj.Temperature * 100),
                 };
 
                 string json = JsonConvert.SerializeObject(eventArgs);
