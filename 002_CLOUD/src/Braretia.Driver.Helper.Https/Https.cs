@@ -18,10 +18,6 @@ namespace Braretia.Driver.Helper.Https
     {
         public void SendRequestAsync(HttpsClientRequest request, HttpsClient.HTTPSClientResponseCallback callback)
         {
-            if (request == null)
-            {
-                throw new ArgumentNullException("request");
-            }
             new HttpsClient().DispatchAsync(request, callback);
         }
     }
