@@ -118,7 +118,7 @@ namespace Braretia.Driver.Tests
         }
 
         [Fact]
-        public void StopEndsPolling()
+        public void StopEndsPollingAndAStartAfterItRefreshesTheTokenAgain()
         {
             var service = StartService();
             service.Stop();
@@ -127,6 +127,10 @@ namespace Braretia.Driver.Tests
 
             Thread.Sleep(11000);
             Assert.Equal(count, Updates().Count);
+
+            var token = Token().AccessToken;
+            service.StartToken();
+            Assert.True(WaitUntil(() => Token().AccessToken != token, 5));
         }
 
         private Gateway StartGateway()

@@ -42,9 +42,7 @@ namespace Braretia.Driver.Cloud.Implementation
 
         public void Stop()
         {
-            _timer.TimerAlarm -= RefreshToken;
-            _authService.UpdateToken -= _updateToken;
-            _authService.UpdateToken -= _controller.WriteToken;
+            _timer.Stop();
             _logger.Information("Polling Token stopped");
         }
 
