@@ -71,7 +71,7 @@ namespace Braretia.Driver.Cloud
             {
                 _timer.TimerAlarm += _apiRequestService.GetDevicesStates;
                 _timer.Start();
-                Logger.Information("Thermostat services are started", new object[0]);
+                Logger.Information("Thermostat services are started");
             }
             catch (Exception ex)
             {
@@ -85,7 +85,7 @@ namespace Braretia.Driver.Cloud
             _timer.Stop();
 
             _tokenService.Stop();
-            Logger.Information("Thermostat services are stopped", new object[0]);
+            Logger.Information("Thermostat services are stopped");
         }
         public void Dispose()
         {
@@ -95,7 +95,7 @@ namespace Braretia.Driver.Cloud
             _tokenService.Dispose();
             _licenseService.Dispose();
 
-            Logger.Information("Thermostat services are disposed", new object[0]);
+            Logger.Information("Thermostat services are disposed");
         }
 
         public void CreateLicense(string license)
@@ -169,7 +169,7 @@ namespace Braretia.Driver.Cloud
                 var apiFactory = GetApiRequestFactory();
 
                 _apiRequestService = new ApiRequestService(httpClient, _deviceService, apiFactory, Logger);
-                Logger.Debug("Api service is init", new object[0]);
+                Logger.Debug("Api service is init");
             }
             catch (Exception ex)
             {
@@ -189,7 +189,7 @@ namespace Braretia.Driver.Cloud
 
                 _authService = new AuthRequestService(httpClient, Logger, authApiFactory, _connectionInfo);
                 _tokenService = new TokenService(tokenTime, tokenCachePath, _authService, updateToken, tokenRefreshTime, Logger);
-                Logger.Debug("Auth service is init", new object[0]);
+                Logger.Debug("Auth service is init");
             }
             catch (Exception ex)
             {
@@ -209,7 +209,7 @@ namespace Braretia.Driver.Cloud
                 _licenseService = new LicenseService(keysDictionary, freeTrialTime, licesnseFile, Logger);
 
                 _licenseService.LicenseStatusUpdate += LicenseStatusUpdate;
-                Logger.Debug("License service is init", new object[0]);
+                Logger.Debug("License service is init");
             }
             catch (Exception ex)
             {
