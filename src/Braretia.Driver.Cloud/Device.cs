@@ -123,7 +123,7 @@ namespace Braretia.Driver.Cloud
                 {
                     Logger.Debug("Start timer");
                     _isTimerStart = true;
-                    var timer = new CTimer(TimerCallback, 10000);
+                    new CTimer(TimerCallback, 10000);
                     return;
                 }
 

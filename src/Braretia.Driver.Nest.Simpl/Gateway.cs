@@ -23,7 +23,7 @@ namespace Braretia.Driver.Nest.Simpl
             this._service.Init();
 
             this._service.CreateLicense(license);
-            CTimer tokenStartTimer = new CTimer(this.DelayTokenStart, 10000);
+            new CTimer(this.DelayTokenStart, 10000);
         }
 
         public void SetCode(string code)
@@ -47,7 +47,7 @@ namespace Braretia.Driver.Nest.Simpl
         private void DelayTokenStart(object obj)
         {
             this._service.StartToken();
-            CTimer startTimer = new CTimer(this.DelayStart, 5000);
+            new CTimer(this.DelayStart, 5000);
         }
 
         private void DelayStart(object obj)
@@ -78,7 +78,7 @@ namespace Braretia.Driver.Nest.Simpl
             {
                 this._logger.Debug("Start creating thermostat extenstion. ID: {0}, Name: {1}, Desc: {2}, Manf: {3}, Model: {4}, Type: {5}, Subtype: {6}", device.GetId(), device.GetName(), device.GetDescription(), device.GetManufacturer(), device.GetModel(), device.GetDeviceType(), device.GetDeviceSubtype());
                 this._service.AddDevice(device);
-                device.UpdateUi += (this.SendUpdateUi);
+                device.UpdateUi += this.SendUpdateUi;
             }
             catch (Exception e)
             {
