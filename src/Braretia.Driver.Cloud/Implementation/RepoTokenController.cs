@@ -81,9 +81,7 @@ namespace Braretia.Driver.Cloud.Implementation
             try
             {
                 string jsonString = _fileService.ReadFile(_pathToFile);
-                Token tokenJson = JsonConvert.DeserializeObject<Token>(jsonString);
-                
-                return tokenJson;
+                return JsonConvert.DeserializeObject<Token>(jsonString);
             }
             catch (Exception e)
             {
