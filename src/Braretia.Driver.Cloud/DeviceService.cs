@@ -64,9 +64,9 @@ namespace Braretia.Driver.Cloud
             {
                 try
                 {
-                    IEnumerable<Device> device = InitDevices(response);
+                    IEnumerable<Device> devices = InitDevices(response);
                     isInitilizationMode = false;
-                    _getAvaliableThermostat(device);
+                    _getAvaliableThermostat(devices);
                     return;
                 }
                 catch (Exception e)

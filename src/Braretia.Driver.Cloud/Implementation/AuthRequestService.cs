@@ -56,7 +56,7 @@ namespace Braretia.Driver.Cloud.Implementation
             _client.SendRequestAsync(request, HttpCallback);
         }
 
-        private void HttpCallback(HttpsClientResponse userobj, HTTPS_CALLBACK_ERROR error)
+        private void HttpCallback(HttpsClientResponse response, HTTPS_CALLBACK_ERROR error)
         {
             if (error != HTTPS_CALLBACK_ERROR.COMPLETED)
             {
@@ -64,12 +64,12 @@ namespace Braretia.Driver.Cloud.Implementation
                 return;
             }
 
-            if (userobj.Code != (int) HttpsStatusCode.Ok)
+            if (response.Code != (int) HttpsStatusCode.Ok)
             {
-                _logger.Information("Error code: {0}", userobj.Code);
+                _logger.Information("Error code: {0}", response.Code);
                 return;
             }
-            UpdateTokenFromResponse(userobj);
+            UpdateTokenFromResponse(response);
         }
 
         private void UpdateTokenFromResponse(HttpsClientResponse response)

@@ -61,21 +61,21 @@ namespace Braretia.Driver.Cloud.Implementation
 
         private void RefreshToken()
         {
-            var tokenJson = _controller.ReadToken();
+            var token = _controller.ReadToken();
 
-            if (tokenJson == null)
+            if (token == null)
             {
                 _logger.Debug("Token does not exist");
                 return;
             }
 
-            if (tokenJson.RefreshToken == "")
+            if (token.RefreshToken == "")
             {
                 _logger.Debug("Refresh Token does not exist");
                 return;
             }
             
-               _authService.RefreshToken(tokenJson.RefreshToken);
+               _authService.RefreshToken(token.RefreshToken);
             
         }
 
