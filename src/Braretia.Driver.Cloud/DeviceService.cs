@@ -100,13 +100,13 @@ namespace Braretia.Driver.Cloud
             return _devices.Where(d => d.GetId() == id).FirstOrDefault();
         }
 
-        public void SendCommandByName(string name, string type, object e)
+        public void SendCommandByName(string name, string type, object value)
         {
             try
             {
                 Device device = _devices.FirstOrDefault(d => d.GetName() == name);
 
-                Send(device, type, e);
+                Send(device, type, value);
             }
             catch (Exception ex)
             {
@@ -114,13 +114,13 @@ namespace Braretia.Driver.Cloud
             }
         }
 
-        public void SendCommand(string id, string type, object e)
+        public void SendCommand(string id, string type, object value)
         {
             try
             {
                 Device device = GetDevice(id);
 
-                Send(device, type, e);
+                Send(device, type, value);
             }
             catch (Exception ex)
             {
@@ -128,11 +128,11 @@ namespace Braretia.Driver.Cloud
             }
         }
 
-        private void Send(Device device, string type, object e)
+        private void Send(Device device, string type, object value)
         {
             if (device == null) return;
             Logger.Debug("Command for device id: {0}", device.GetId());
-            device.SendUpdateState(type, e);
+            device.SendUpdateState(type, value);
         }
     }
 }

@@ -131,20 +131,20 @@ namespace Braretia.Driver.Cloud
             CacheService = new CacheService(GetSettings().PathToCache, Logger);
         }
 
-        public void SendCommand(string id, string type, object e)
+        public void SendCommand(string id, string type, object value)
         {
 
-            Logger.Debug("Command. Id: {0}, type: {1}, value: {2}", id, type, e);
+            Logger.Debug("Command. Id: {0}, type: {1}, value: {2}", id, type, value);
 
-            _deviceService.SendCommand(id, type, e);
+            _deviceService.SendCommand(id, type, value);
         }
 
-        public void SendCommandByName(string name, string type, object e)
+        public void SendCommandByName(string name, string type, object value)
         {
 
-            Logger.Debug("Command. Name: {0}, type: {1}, value: {2}", name, type, e);
+            Logger.Debug("Command. Name: {0}, type: {1}, value: {2}", name, type, value);
 
-            _deviceService.SendCommandByName(name, type, e);
+            _deviceService.SendCommandByName(name, type, value);
         }
 
         private void InitTimer()
